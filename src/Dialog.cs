@@ -19,7 +19,7 @@ namespace GoAvatarGo
         protected bool _enabled = false;
 
         private void ToggleStatus() { _enabled = !_enabled; }
-        protected Selection _selection;
+        protected Selection selectedState;
         /// <summary>
         /// make the dialog visible at full size at once
         /// </summary>

@@ -1902,7 +1902,7 @@ namespace GoAvatarGo
                     float rot = -3.14f + 3.14f * 2 * (float)XnaGame.XnaGame.Random.NextDouble();
                     BallisticsAction ball = XnaGame.Actions.BallisticsAction.Create(new Vector3(xd, yd, 0), new Vector3(0, -900, 0), TimeSpan.FromSeconds(2));
                     RotateBy spin = XnaGame.Actions.RotateBy.Create(rot, TimeSpan.FromSeconds(2));
-                    ColorTo dim = XnaGame.Actions.ColorTo.Create(Color.TransparentWhite, TimeSpan.FromSeconds(2));
+                    ColorTo dim = XnaGame.Actions.ColorTo.Create(new Color(255, 255, 255, 0), TimeSpan.FromSeconds(2));
 
                     GameAction[] actions = new GameAction[3]
                     {
@@ -1944,7 +1944,7 @@ namespace GoAvatarGo
                     float rot = -3.14f + 3.14f * 2 * (float)XnaGame.XnaGame.Random.NextDouble();
                     BallisticsAction ballistic = XnaGame.Actions.BallisticsAction.Create(new Vector3(xd, yd, 0), new Vector3(0, -900, 0), TimeSpan.FromSeconds(2));
                     RotateBy spin = XnaGame.Actions.RotateBy.Create(rot, TimeSpan.FromSeconds(2));
-                    ColorTo dim = XnaGame.Actions.ColorTo.Create(Color.TransparentWhite, TimeSpan.FromSeconds(2));
+                    ColorTo dim = XnaGame.Actions.ColorTo.Create(new Color(255, 255, 255, 0), TimeSpan.FromSeconds(2));
 
                     GameAction[] actions = new GameAction[3]
                     {
@@ -1974,9 +1974,9 @@ namespace GoAvatarGo
                 newp.X = spr.Position.X + spr.Width / 2 - 10;
                 AvatarVelocity = new Vector3(0, 0, 0);
             }
-            else if (spr.TypeOfPlatform == RidablePlatform.PlatformType.Ride)
+            else if (spr.TypeOfPlatform == RidablePlatform.PlatformType.Ridable)
             {
-                if (spr.RidingState == RidablePlatform.RideState.Waiting)
+                if (spr.RidingState == RidablePlatform.RideState.Default)
                 {
                     newp.X = spr.Position.X + spr.Width / 2 - 10;
                     spr.RidingState = RidablePlatform.RideState.Started;
@@ -3041,6 +3041,7 @@ namespace GoAvatarGo
                     {
                         // Starts at level 1. StartLevel uses it as an index into the grass list,
                         // so grass entry 0 is never played from this menu.
+                        CurrentStage = GameConstants.StageType.Grass;
                         StartLevel(1);
 
                     }
@@ -3472,14 +3473,14 @@ namespace GoAvatarGo
                         ScoresPage = (ScoresPage + 1) % 3;
                         for (int j = 0; j < 10; j++)
                         {
-                            HighScoresPlayerScores[j].RunAction(ColorTo.Create(Color.TransparentWhite, TimeSpan.FromSeconds(0.5)));
+                            HighScoresPlayerScores[j].RunAction(ColorTo.Create(new Color(255, 255, 255, 0), TimeSpan.FromSeconds(0.5)));
                             HighScoresPlayerScores[j].RunAction(CallBackAction.Create(SetDisplayHighScores));
                             HighScoresPlayerScores[j].RunAction(ColorTo.Create(Color.White, TimeSpan.FromSeconds(0.5)));
-                            HighScoresPlayerNames[j].RunAction(ColorTo.Create(Color.TransparentWhite, TimeSpan.FromSeconds(0.5)));
+                            HighScoresPlayerNames[j].RunAction(ColorTo.Create(new Color(255, 255, 255, 0), TimeSpan.FromSeconds(0.5)));
                             HighScoresPlayerNames[j].RunAction(ColorTo.Create(Color.White, TimeSpan.FromSeconds(0.5)));
-                            HighScoresBalls[j].RunAction(ColorTo.Create(Color.TransparentWhite, TimeSpan.FromSeconds(0.5)));
+                            HighScoresBalls[j].RunAction(ColorTo.Create(new Color(255, 255, 255, 0), TimeSpan.FromSeconds(0.5)));
                             HighScoresBalls[j].RunAction(ColorTo.Create(Color.White, TimeSpan.FromSeconds(0.5)));
-                            HighScoresLevels[j].RunAction(ColorTo.Create(Color.TransparentWhite, TimeSpan.FromSeconds(0.5)));
+                            HighScoresLevels[j].RunAction(ColorTo.Create(new Color(255, 255, 255, 0), TimeSpan.FromSeconds(0.5)));
                             HighScoresLevels[j].RunAction(ColorTo.Create(Color.White, TimeSpan.FromSeconds(0.5)));
                         }
 

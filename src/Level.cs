@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using XnaGame.Renderables;
-using XnaGame.Movement;
 using Microsoft.Xna.Framework.Input;
 using XnaGame.Utillities;
 using Microsoft.Xna.Framework.GamerServices;
 using System.Diagnostics;
 using GoAvatarGo.Levels;
 
-namespace GoAvatarGo
+namespace GoAvatarGo.Levels
 {
     /// <summary>
     /// Builds a level from LevelData with objects taken from shared caches, and puts those caches

@@ -3,8 +3,6 @@ using XnaGame;
 using XnaGame.Utillities;
 using XnaGame.Renderables;
 using XnaGame.Actions;
-using XnaGame.States;
-using XnaGame.Collision;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

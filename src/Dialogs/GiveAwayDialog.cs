@@ -2,8 +2,6 @@ using XnaGame;
 using XnaGame.Utillities;
 using XnaGame.Renderables;
 using XnaGame.Actions;
-using XnaGame.States;
-using XnaGame.Collision;
 
 
 using Microsoft.Xna.Framework;

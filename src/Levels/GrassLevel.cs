@@ -96,7 +96,7 @@ namespace GoAvatarGo.Levels
                     obj.Position = new Vector3(850 * i, -this.Random.Next(200, 1000), 3000 + i);
                 }
 				// Alpha 100 to 254 varies cloud transparency.
-				Color newColor = new Color(255, 255, 255, (byte)this.Random.Next(100, 255));
+				Color newColor = new Color(255, 255, 255, this.Random.Next(100, 255));
 				obj.Color = newColor;
                 obj.Scale = new Vector3(scale, scale, 1);
                 ActiveClouds.Add(obj);

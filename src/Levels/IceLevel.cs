@@ -64,7 +64,7 @@ namespace GoAvatarGo.Levels
                 int type = this.Random.Next(0, 4);
 
                 /* draw the stalactites!! */
-                obj = this.GetSpriteFromList(this.Level.Game.IceIcicles);
+                obj = this.GetSpriteFromList(Level.Game.IceIcicles);
                 float width = obj.Width * scale;
                 float height = obj.Height * scale;
                 // Random offset between -width/4 and -width/10 makes neighbours overlap a little;
@@ -78,12 +78,12 @@ namespace GoAvatarGo.Levels
                 ActiveStalacs.Add(obj);
                 obj.Scale = new Vector3(scale, scale, 1);
                 // Alpha 150 to 254 gives the icicles varied transparency.
-                obj.Color = new Color(255, 255, 255, (byte)this.Random.Next(150, 255));
+                obj.Color = new Color(255, 255, 255, this.Random.Next(150, 255));
                 bg.AddChild(obj);
 
                 obj = null;
                 scale = 1;
-                obj = this.GetSpriteFromList(this.Level.Game.IceBackElements);
+                obj = this.GetSpriteFromList(Level.Game.IceBackElements);
                 width = obj.Width * scale;
                 height = obj.Height * scale;
                 int x_offset2 = this.Random.Next((int)-width / 4, (int)-width / 10);
@@ -101,15 +101,15 @@ namespace GoAvatarGo.Levels
                 type = this.Random.Next(0, 3);
                 if (type == 0)
                 {
-                    obj = this.GetSpriteFromList(this.Level.Game.IceBlockLeft);
+                    obj = this.GetSpriteFromList(Level.Game.IceBlockLeft);
                 }
                 else if (type == 1)
                 {
-                    obj = this.GetSpriteFromList(this.Level.Game.IceBlockMiddle); 
+                    obj = this.GetSpriteFromList(Level.Game.IceBlockMiddle); 
                 }
                 else
                 {
-                    obj = this.GetSpriteFromList(this.Level.Game.IceBlockRight); 
+                    obj = this.GetSpriteFromList(Level.Game.IceBlockRight); 
                 }
                 width = obj.Width * scale;
                 height = obj.Height * scale;
