@@ -18,6 +18,9 @@ namespace GoAvatarGo.Tests
                 float x = game.AvatarPosition.X;
                 game.Seconds(0.5);
                 Assert.True(game.AvatarPosition.X > x + 150);
+                game.HoldKey(Keys.Space);
+                game.Frames(2);
+                Assert.True(game.AvatarVelocity.Y > 0);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -77,6 +78,19 @@ namespace GoAvatarGo.Tests
             Seconds(1);
         }
 
+        /// <summary>
+        /// Holds a key down as the window's keyboard reports it (the list SDL's key events fill),
+        /// so the engine's own input polling sees it; ReleaseKey lets it go.
+        /// </summary>
+        public void HoldKey(Keys key) { KeysDown.Add(key); }
+
+        public void ReleaseKey(Keys key) { KeysDown.Remove(key); }
+
+        private static List<Keys> KeysDown
+        {
+            get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+        }
+
         public void LoseFocus() { OnDeactivated(this, EventArgs.Empty); }
 
         public void RegainFocus() { OnActivated(this, EventArgs.Empty); }
@@ -99,6 +113,7 @@ namespace GoAvatarGo.Tests
 
         protected override void Dispose(bool disposing)
         {
+            KeysDown.Clear();
             base.Dispose(disposing);
             if (Directory.Exists(SaveFolder))
                 Directory.Delete(SaveFolder, true);
