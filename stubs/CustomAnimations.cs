@@ -76,13 +76,8 @@ namespace CustomAnimations
         /// <summary>Creates a player for the animation data.</summary>
         public CustomAvatarAnimation(CustomAvatarAnimationData data)
         {
-            if (data == null)
-                throw new ArgumentNullException("data");
-
-            length = data.Length > TimeSpan.Zero ? data.Length : TimeSpan.Zero;
-            keyframes = data.Keyframes == null
-                ? new Keyframe[0]
-                : data.Keyframes.Where(k => k != null).OrderBy(k => k.Time).ToArray();
+            length = data.Length;
+            keyframes = data.Keyframes.OrderBy(k => k.Time).ToArray();
 
             transforms = new Matrix[AvatarRenderer.BoneCount];
             boneTransforms = new ReadOnlyCollection<Matrix>(transforms);
@@ -101,9 +96,6 @@ namespace CustomAnimations
         /// <summary>Advances the animation, wrapping when looping and clamping otherwise, and applies the keyframes reached.</summary>
         public void Update(TimeSpan elapsed, bool loop)
         {
-            if (elapsed < TimeSpan.Zero)
-                elapsed = TimeSpan.Zero;
-
             long ticks = CurrentPosition.Ticks + elapsed.Ticks;
             if (ticks >= length.Ticks)
             {
@@ -121,9 +113,7 @@ namespace CustomAnimations
 
             while (nextKeyframe < keyframes.Length && keyframes[nextKeyframe].Time <= CurrentPosition)
             {
-                Keyframe keyframe = keyframes[nextKeyframe];
-                if (keyframe.Bone >= 0 && keyframe.Bone < transforms.Length)
-                    transforms[keyframe.Bone] = keyframe.Transform;
+                transforms[keyframes[nextKeyframe].Bone] = keyframes[nextKeyframe].Transform;
                 nextKeyframe++;
             }
         }

@@ -162,10 +162,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>Returns the device picked by BeginShowStorageDeviceSelector.</summary>
         public static StorageDevice EndShowStorageDeviceSelector(IAsyncResult result)
         {
-            StorageSelectorResult selectorResult = result as StorageSelectorResult;
-            if (selectorResult == null)
-                throw new ArgumentException("Not a result of BeginShowStorageDeviceSelector.", "result");
-            return selectorResult.Device;
+            return ((StorageSelectorResult)result).Device;
         }
 
         /// <summary>An already completed device selection.</summary>
@@ -303,9 +300,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>Draws the placeholder box where the avatar stands; the bones are ignored.</summary>
         public void Draw(GraphicsDevice device, IList<Matrix> bones)
         {
-            if (device == null)
-                throw new ArgumentNullException("device");
-
             if (effect == null || effect.GraphicsDevice != device)
             {
                 effect = new BasicEffect(device);
@@ -397,9 +391,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>Advances the animation, wrapping when looping and clamping otherwise.</summary>
         public void Update(TimeSpan elapsed, bool loop)
         {
-            if (elapsed < TimeSpan.Zero)
-                elapsed = TimeSpan.Zero;
-
             long ticks = CurrentPosition.Ticks + elapsed.Ticks;
             if (ticks >= length.Ticks)
                 ticks = loop ? ticks % length.Ticks : length.Ticks;

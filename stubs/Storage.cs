@@ -46,9 +46,6 @@ namespace Microsoft.Xna.Framework.Storage
         /// <summary>Opens (creating if needed) the container folder &lt;root&gt;/&lt;titleName&gt;.</summary>
         public StorageContainer OpenContainer(string titleName)
         {
-            if (string.IsNullOrEmpty(titleName))
-                throw new ArgumentException("A title name is required.", "titleName");
-
             string root = Environment.GetEnvironmentVariable("GOAVATARGO_SAVE_DIR");
             if (string.IsNullOrEmpty(root))
                 root = System.IO.Path.Combine(
