@@ -2896,9 +2896,9 @@ namespace GoAvatarGo
                 // tell whether a purchase happened while the guide was open.
                 PriorTrialMode = IsTrialMode;
 
-                // A finished level or a death in progress is never put into the paused state, so
-                // its timed actions keep running.
-                if ((GameState == PlayState.Playing) && (CurrentLevelState != GameConstants.LevelState.Complete) && (CurrentLevelState != GameConstants.LevelState.Dead))
+                // A finished level, a death in progress or the start hold is never put into the
+                // paused state, so its timed actions keep running.
+                if ((GameState == PlayState.Playing) && (CurrentLevelState != GameConstants.LevelState.Complete) && (CurrentLevelState != GameConstants.LevelState.Dead) && (CurrentLevelState != GameConstants.LevelState.Starting))
                 {
                     
 

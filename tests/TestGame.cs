@@ -12,7 +12,7 @@ namespace GoAvatarGo.Tests
 {
     /// <summary>
     /// The game as Program.Main makes it, run frame by frame at 60 frames a second, with a save
-    /// folder of its own. Buttons go in through the game's own ButtonPushed and ButtonReleased.
+    /// folder of its own and nobody signed in. Buttons go in through the game's own ButtonPushed and ButtonReleased.
     /// </summary>
     public class TestGame : GoAvatarGoGame
     {
@@ -25,8 +25,6 @@ namespace GoAvatarGo.Tests
             SaveFolder = Path.Combine(Path.GetTempPath(), "goavatargo-test-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GOAVATARGO_SAVE_DIR", SaveFolder);
             Guide.IsTrialMode = false;
-            if (SignedInGamer.SignedInGamers[PlayerIndex.One] != null)
-                Guide.SignOut(PlayerIndex.One);
             RunOneFrame();
         }
 
@@ -115,6 +113,8 @@ namespace GoAvatarGo.Tests
         {
             KeysDown.Clear();
             base.Dispose(disposing);
+            // Signed out once this game no longer listens, so the next game starts at sign-in.
+            Guide.SignOut(PlayerIndex.One);
             if (Directory.Exists(SaveFolder))
                 Directory.Delete(SaveFolder, true);
         }
