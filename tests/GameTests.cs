@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using XnaGame.Renderables;
 using Xunit;
-using Xunit.Abstractions;
 using Arche = GoAvatarGo.GameConstants.ArcheType;
 using LevelState = GoAvatarGo.GameConstants.LevelState;
 using State = XnaGame.XnaGame.PlayState;
@@ -56,10 +55,6 @@ namespace GoAvatarGo.Tests
     /// </summary>
     public class GameTests
     {
-        private readonly ITestOutputHelper _output;
-
-        public GameTests(ITestOutputHelper output) { _output = output; }
-
         /// <summary>
         /// Start signs player one in and makes her avatar; Start again scrolls to the main menu with her in it.
         /// </summary>
@@ -188,7 +183,8 @@ namespace GoAvatarGo.Tests
         }
 
         /// <summary>
-        /// Play holds level 1 in Starting for 0.8 s with the avatar still, then she runs.
+        /// Play holds level 1 in Starting for 0.8 s with the avatar still, then she runs; the HUD
+        /// shows the level and the attempts.
         /// </summary>
         [Fact]
         public void PlayHoldsTheFirstLevelThenTheAvatarRuns()
@@ -205,6 +201,8 @@ namespace GoAvatarGo.Tests
                 Assert.Equal(LevelState.Playing, game.CurrentLevelState);
                 game.Seconds(0.2);
                 Assert.True(game.AvatarPosition.X > start.X + 50);
+                Assert.Contains("Level: 1", game.HudTexts);
+                Assert.Contains("Attempts: 1", game.HudTexts);
             }
         }
 
@@ -260,7 +258,6 @@ namespace GoAvatarGo.Tests
                 // A held and released meter: a jump.
                 [Arche.MeterJump] = (g, a) => { if (a) g.Push(Buttons.A); g.Frames(15); if (a) g.Release(Buttons.A); g.Frames(1); return g.AvatarVelocity.Y; },
             };
-            List<Arche> skipped = new List<Arche>();
             using (TestGame game = new TestGame())
             {
                 game.ToMenu();
@@ -269,20 +266,17 @@ namespace GoAvatarGo.Tests
                 foreach (var effect in effects.OrderBy(e => levels.FindIndex(l => l.ArcheType == e.Key)))
                 {
                     int index = levels.FindIndex(l => l.ArcheType == effect.Key);
+                    Assert.True(index >= 0, "no level of " + effect.Key);
                     float[] seen = new float[2];
-                    for (int pressed = 0; index >= 0 && pressed < 2; pressed++)
+                    for (int pressed = 0; pressed < 2; pressed++)
                     {
                         game.StartLevel(index);
                         game.Seconds(1);
                         seen[pressed] = effect.Value(game, pressed == 1);
                     }
-                    if (index < 0)
-                        skipped.Add(effect.Key);
-                    else
-                        Assert.True(seen[1] > 0 && seen[0] <= 0, effect.Key + " (level " + index + "): " + seen[1] + " with the button, " + seen[0] + " without");
+                    Assert.True(seen[1] > 0 && seen[0] <= 0, effect.Key + " (level " + index + "): " + seen[1] + " with the button, " + seen[0] + " without");
                 }
             }
-            _output.WriteLine("No level yet for: " + string.Join(", ", skipped));
         }
 
         /// <summary>
