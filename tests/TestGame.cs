@@ -12,7 +12,8 @@ namespace GoAvatarGo.Tests
 {
     /// <summary>
     /// The game as Program.Main makes it, run frame by frame at 60 frames a second, with a save
-    /// folder of its own and nobody signed in. Buttons go in through the game's own ButtonPushed and ButtonReleased.
+    /// folder of its own and nobody signed in. Buttons go in through the game's own ButtonPushed
+    /// and ButtonReleased.
     /// </summary>
     public class TestGame : GoAvatarGoGame
     {
