@@ -365,15 +365,17 @@ namespace GoAvatarGo.Tests
         }
 
         /// <summary>
-        /// Start pauses and freezes the level; Resume runs on, Restart costs an attempt and respawns,
-        /// Quit goes to the menu.
+        /// On a cave level, Start pauses and freezes it; Resume runs on, Restart costs an attempt and
+        /// respawns, Quit goes to the menu, whose Play then starts at grass level 1.
         /// </summary>
         [Fact]
         public void PauseMenuResumesRestartsAndQuits()
         {
             using (TestGame game = new TestGame())
             {
-                game.PlayFirstLevel();
+                game.ToMenu();
+                game.StartLevel(game.GrassLevels.Count);
+                game.Seconds(1);
                 game.Press(Buttons.Start);
                 Assert.Equal(LevelState.Paused, game.CurrentLevelState);
                 Assert.NotNull(game.GameObjects["PauseMenu"].Parent);
@@ -397,6 +399,10 @@ namespace GoAvatarGo.Tests
                 game.Press(Buttons.DPadDown);
                 game.Press(Buttons.A);
                 Assert.Equal(State.BasicMenu, game.GameState);
+                // Play from the menu starts at grass level 1 again.
+                game.Seconds(0.5);
+                game.Press(Buttons.A);
+                Assert.Same(game.GrassLevels[1], game.Field<Level>("ActiveLevel"));
             }
         }
 
