@@ -465,14 +465,19 @@ namespace GoAvatarGo.Tests
 
         /// <summary>
         /// Losing the window's focus pauses a running level behind the pause menu, and it stays
-        /// paused when the focus comes back.
+        /// paused when the focus comes back; the start hold, like a death, runs on unpaused.
         /// </summary>
         [Fact]
         public void LosingFocusPausesALevel()
         {
             using (TestGame game = new TestGame())
             {
-                game.PlayFirstLevel();
+                game.ToMenu();
+                game.Press(Buttons.A);
+                game.LoseFocus();
+                game.RegainFocus();
+                game.Seconds(1);
+                Assert.Null(game.GameObjects["PauseMenu"].Parent);
                 game.LoseFocus();
                 Assert.Equal(LevelState.Paused, game.CurrentLevelState);
                 Assert.NotNull(game.GameObjects["PauseMenu"].Parent);
