@@ -73,7 +73,8 @@ namespace XnaGame.Renderables
             Viewport frame = new Viewport((int)((window.Width - FrameWidth * scale) / 2), (int)((window.Height - FrameHeight * scale) / 2), (int)(FrameWidth * scale), (int)(FrameHeight * scale));
             Matrix toWindow = Matrix.CreateScale(scale, scale, 1) * Matrix.CreateTranslation(frame.X, frame.Y, 0);
 
-            _batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.LinearClamp, DepthStencilState.None, RasterizerState.CullNone, null, toWindow);
+            Action begin = () => _batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.LinearClamp, DepthStencilState.None, RasterizerState.CullNone, null, toWindow);
+            begin();
             foreach (KeyValuePair<GameObject, Matrix> pair in DrawList())
             {
                 Matrix m = pair.Value;
@@ -92,7 +93,7 @@ namespace XnaGame.Renderables
                     _device.Viewport = frame;
                     ((AvatarObject)pair.Key).Draw(_device, m, Camera);
                     _device.Viewport = window;
-                    _batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.LinearClamp, DepthStencilState.None, RasterizerState.CullNone, null, toWindow);
+                    begin();
                 }
             }
             foreach (TextSprite text in HudList)
