@@ -52,9 +52,8 @@ namespace GoAvatarGo
             KillAllActions(); _enabled = false;
             RunAction(ScaleTo.Create(new Vector3(1.06f, 1.06f, 1f), TimeSpan.FromSeconds(.1f)));
             RunAction(ScaleTo.Create(new Vector3(.001f, .001f, 1f), TimeSpan.FromSeconds(.2f)));
-            // Flips _enabled back to true after shrinking; the KillAction that follows removes the
-            // dialog.
-            RunAction(CallBackAction.Create(ToggleStatus));
+            // Stays disabled after shrinking; the KillAction that follows removes the dialog.
+            RunAction(CallBackAction.Create(delegate { _enabled = false; }));
             RunAction(KillAction.Create());
         }
 

@@ -219,7 +219,7 @@ namespace GoAvatarGo
             for (int i = 0; i < 500; i++)
             {
                 ScoreStringLookUp[i] = "Attempts: " + (i + 1).ToString();
-                // The last slot is replaced, so every count from 499 up (UpdateHud clamps to 499)
+                // The last slot is replaced, so every count from 499 up (UpdateHud clamps to 500)
                 // shows this fixed text instead of a number.
                 if (i == 499)
                 {
@@ -1742,7 +1742,7 @@ namespace GoAvatarGo
                 int attempt = Attempts;
                 if (attempt >= 499)
                 {
-                    attempt = 499;
+                    attempt = 500;
                 }
                 ScoreSprite.Text = ScoreStringLookUp[attempt - 1];
                 LastAttempts = Attempts;
@@ -3150,6 +3150,7 @@ namespace GoAvatarGo
 
                         // Loads the first grass level as a base to edit on, then clears the avatar
                         // off it.
+                        CurrentStage = GameConstants.StageType.Grass;
                         StartLevel(0);
                         GameState = PlayState.EditorLevelSelect;
 
@@ -3339,7 +3340,7 @@ namespace GoAvatarGo
             RunTop.Position = TracerTop.Position + new Vector3(50, 0, 0);
             RunBottom.Position = TracerBottom.Position + new Vector3(50, 0, 0);
 
-            RunTopL.Position = TracerBottom.Position + new Vector3(-50, 0, 0);
+            RunTopL.Position = TracerTop.Position + new Vector3(-50, 0, 0);
             RunBottomL.Position = TracerBottom.Position + new Vector3(-50, 0, 0);
             TracerTopClone.RunAction(XnaGame.Actions.IntervalAction.Create(TimeSpan.FromSeconds(4)));
             TracerBottomClone.RunAction(XnaGame.Actions.IntervalAction.Create(TimeSpan.FromSeconds(4)));

@@ -72,7 +72,7 @@ namespace GoAvatarGo
 			if( !game.IsGamePaused() && ElevatorTimer > TimeSpan.Zero )
 			{
 				ElevatorTimer -= dt;
-				if( ElevatorTimer < TimeSpan.Zero )
+				if( ElevatorTimer <= TimeSpan.Zero )
 				{
 					MovePlatformRise();
 				}

@@ -165,7 +165,7 @@ namespace GoAvatarGo
                     if (ElevatorTimer > TimeSpan.Zero)
                     {
                         ElevatorTimer -= dt;
-                        if (ElevatorTimer < TimeSpan.Zero)
+                        if (ElevatorTimer <= TimeSpan.Zero)
                         {
                             MovePlatformRise();
                         }
@@ -178,7 +178,7 @@ namespace GoAvatarGo
                     if (ElevatorTimer > TimeSpan.Zero)
                     {
                         ElevatorTimer -= dt;
-                        if (ElevatorTimer < TimeSpan.Zero)
+                        if (ElevatorTimer <= TimeSpan.Zero)
                         {
                             MovePlatformShift();
                         }
